@@ -219,7 +219,7 @@ namespace SELVILOR.Printer
         {
             get
             {
-                return WF.SDK.Common.WhitelabelHelper.WhitelabelName;
+                return WhitelabelHelper.WhitelabelName;
             }
         }
 

@@ -8,11 +8,11 @@ namespace SELVILOR.Printer
     {
         public string searchString { get; set; } = "";
 
-        public List<SDK.Models.ContactVisibility> filter = new List<SDK.Models.ContactVisibility>();
+        public List<WF.SDK.Models.ContactVisibility> filter = new List<WF.SDK.Models.ContactVisibility>();
 
         public Guid productId = Guid.Empty;
 
-        public Dictionary<int, List<SDK.Models.Contact>> Pages = new Dictionary<int, List<SDK.Models.Contact>>();
+        public Dictionary<int, List<WF.SDK.Models.Contact>> Pages = new Dictionary<int, List<WF.SDK.Models.Contact>>();
 
         /// <summary>
         /// Identifies the query. The filter is folded into the sum of its enum values, and the page
@@ -37,14 +37,14 @@ namespace SELVILOR.Printer
         /// Pages are cached for the life of this context, keyed by the page number the service
         /// reports. Only the first fetch sets TotalItems.
         /// </summary>
-        public List<SDK.Models.Contact> GetPage(int page)
+        public List<WF.SDK.Models.Contact> GetPage(int page)
         {
             if (Pages.ContainsKey(page))
             {
                 return Pages[page];
             }
 
-            SDK.Models.Page<SDK.Models.Contact> pageResult = null;
+            WF.SDK.Models.Page<WF.SDK.Models.Contact> pageResult = null;
 
             pageResult = ApiHelper.SearchContactList_ForSend(productId, page, PageLen, searchString, filter);
 
@@ -61,7 +61,7 @@ namespace SELVILOR.Printer
             return Pages.ContainsKey(page);
         }
 
-        public SDK.Models.Contact this[int idx]
+        public WF.SDK.Models.Contact this[int idx]
         {
             get
             {

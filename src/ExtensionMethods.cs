@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 
 using WF.SDK;
-using WF.SDK.Tasks;
 using WF.SDK.Models;
 using WF.SDK.Common;
 

@@ -30,7 +30,7 @@ namespace SELVILOR.Printer
             using (var client = new NamedPipeClientStream("99073F34DF414861970DC35690876B7E"))
             {
                 client.Connect();
-                using (var writer = new StreamWriter(client))
+                using (var writer = new StreamWriter(client, System.Text.Encoding.Unicode))
                 {
                     // Each connection carries one line. Disposing the writer also closes the pipe.
                     writer.WriteLine(message.ToString());

@@ -22,7 +22,7 @@ namespace SELVILOR.Printer
         public System.Action<GenericArg> callbackMethod = null;
 
         //constructor:
-        public GenericArg(System.Action<GenericArg> actionMethod, object arg)
+        public GenericArg(System.Action<GenericArg> actionMethod, object arg = null)
         {
             //stash the callback method:
             this.actionMethod = actionMethod;

@@ -79,7 +79,7 @@ namespace SELVILOR.Printer
         {
             // ProductType.None acts as a wildcard and returns every product. A new list is always
             // returned, so changing it leaves the cache untouched.
-            return Products.Where(i => i.ProductType == type || type == SDK.Models.ProductType.None).ToList();
+            return Products.Where(i => i.ProductType == type || type == WF.SDK.Models.ProductType.None).ToList();
         }//end-method GetProductsBy
 
         public List<FaxDest> GetFaxRecievers(string username, string password, System.Guid productId)

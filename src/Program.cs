@@ -68,7 +68,7 @@ namespace SELVILOR.Printer
             {
                 // Started before the main window so print jobs sent over the pipe can arrive while
                 // it loads.
-                PipeServer.CreateServer("FIPS_{4BEB8B41-8289-4d38-8E99-B303C7B273F8}"
+                PipeServer.CreateServer(null
                     , System.Text.Encoding.Unicode
                     , true
                     , 3

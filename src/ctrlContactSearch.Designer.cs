@@ -4,8 +4,8 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using BrightIdeasSoftware;
-using SELVILOR.SDK.Models;
-using SELVILOR.SDK.Common;
+using WF.SDK.Models;
+using WF.SDK.Common;
 
 
 namespace SELVILOR.Printer

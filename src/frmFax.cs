@@ -6,10 +6,8 @@ using System.Drawing;
 using System.Net.Mail;
 using BrightIdeasSoftware;
 using WF.SDK.Common;
-using WF.SDK.Common.Logging;
 using WF.SDK.Models;
 using WF.SDK.Mgt;
-using WF.SDK.ExtMethods;
 
 namespace SELVILOR.Printer
 {

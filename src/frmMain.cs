@@ -1,9 +1,9 @@
 namespace SELVILOR.Printer
 {
     using BrightIdeasSoftware;
-    using global::SELVILOR.SDK.Common;
-    using global::SELVILOR.SDK.Mgt;
-    using global::SELVILOR.SDK.Models;
+    using global::WF.SDK.Common;
+    using global::WF.SDK.Mgt;
+    using global::WF.SDK.Models;
     using System;
     using System.Collections.Concurrent;
     using System.Drawing;
