@@ -81,6 +81,8 @@ namespace SELVILOR.Printer
                 doc.Load(loadResult.Result, format, DocumentSource.LocalFileSystem);
                 Doc.ProcessDocFile(doc, AppState.TempDirectory);
             }
+            else
+                doc.DocumentStatus = DocumentStatus.Failed;
             AppState.Debug_WriteLine("ApiHelper.LoadLocalFile() returned: " + doc.DocumentStatus);
             return doc;
         }

@@ -115,13 +115,13 @@ namespace SELVILOR.Printer
                 bool? deleteFiles = null;
                 if (bool.TryParse(decompiledDeleteFiles, out b))
                     deleteFiles = b;
-                Guid? prodId = null;
-                if (Guid.TryParse(decompiledProdId, out id))
-                    prodId = id;
                 string user, pass, prod;
                 AppSettings.DecryptIfNeeded(decompiledUser, out user);
                 AppSettings.DecryptIfNeeded(decompiledPass, out pass);
                 AppSettings.DecryptIfNeeded(decompiledProdId, out prod);
+                Guid? prodId = null;
+                if (Guid.TryParse(prod, out id))
+                    prodId = id;
                 if (string.IsNullOrWhiteSpace(decompiledApiEndpoint))
                     decompiledApiEndpoint = null;
                 if (string.IsNullOrWhiteSpace(user))
