@@ -54,7 +54,7 @@ static int section_of(const char *s, const char *e, const char **ns, const char 
     return 1;
 }
 
-/* Line [s, e): 1 if it is "key=value" with the key named; *vs/*ve get the trimmed value. */
+/* Line [s, e): 1 if it is "key=value" with the key named; the trimmed value goes to [vs, ve). */
 static int key_of(const char *s, const char *e, const char *key, const char **vs, const char **ve)
 {
     trim(&s, &e);
@@ -142,9 +142,11 @@ int64_t WritePrivateProfileString(const char *section, const char *key, const ch
     }
     FILE *f = fopen(path, "wb");
     if (!f) { free(buf); return 0; }
-    if (key_s) {                                   /* replace (or delete) the key's line */
+    if (key_s) {                         /* replace (or delete) the key's line, keeping its name */
+        const char *ks = key_s, *ke = strchr(key_s, '=');
+        trim(&ks, &ke);
         fwrite(text, 1, (size_t)(key_s - text), f);
-        if (val) fprintf(f, "%s=%s%s", key, val, nl);
+        if (val) fprintf(f, "%.*s=%s%s", (int)(ke - ks), ks, val, nl);
         fputs(key_next, f);
     } else if (sec_end) {                          /* add the key at the section's end */
         fwrite(text, 1, (size_t)(sec_end - text), f);

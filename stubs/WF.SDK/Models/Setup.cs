@@ -54,19 +54,4 @@ namespace WF.SDK.Models
             return Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
         }
     }
-
-    /// <summary>
-    /// A destination an inbound fax of a fax-to-email product is delivered to.
-    /// </summary>
-    public class FaxDest
-    {
-    }
-
-    public class FaxReceiver
-    {
-    }
-
-    public class AllowedSender
-    {
-    }
 }
