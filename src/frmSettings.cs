@@ -101,9 +101,10 @@ namespace SELVILOR.Printer
         }
 
         /// <summary>
-        /// Reports the state of the current sign-in.
+        /// Reports the state of the current sign-in. After a login attempt, a user that is not
+        /// authenticated is reported as a failed login.
         /// </summary>
-        private void Update_StatusBar()
+        private void Update_StatusBar(bool afterLogin = false)
         {
             AppAuth auth = AppState.AppAuth;
 
@@ -113,7 +114,7 @@ namespace SELVILOR.Printer
             }
             else if (!auth.IsAuthenticated)
             {
-                Set_StatusBar("Status: Not logged in.");
+                Set_StatusBar(afterLogin ? "Status: Login failed. Check the user name and password." : "Status: Not logged in.");
             }
             else if (auth.CurrentProduct == null)
             {
@@ -171,7 +172,7 @@ namespace SELVILOR.Printer
             AppState.Debug_WriteLine($"{MODNAME} Login returned: {arg.AsBool(false)}");
 
             LoadProductCombo();
-            Update_StatusBar();
+            Update_StatusBar(true);
 
             cmdLogin.Enabled = true;
             cmdOK.Enabled = true;
