@@ -63,9 +63,7 @@ namespace FaxApi
                     }
                     catch (Exception ex)
                     {
-                        pages = ext.StartsWith(".tif") ? null : LoadPicture(file.FileContents);
-                        if (pages == null)
-                            throw new ApiError("'" + name + "' cannot be read as an image: " + ex.Message);
+                        throw new ApiError("'" + name + "' cannot be read as an image: " + ex.Message);
                     }
                 }
                 else if (ext == ".txt")
@@ -113,34 +111,6 @@ namespace FaxApi
                     foreach (var page in pages)
                         page.Image?.Dispose();
                 try { Directory.Delete(dir, true); } catch { }
-            }
-        }
-
-        /// <summary>
-        /// A one-page picture read with System.Drawing, for pictures that ImageUtility.LoadImage
-        /// refuses: under Mono a JPEG without a stored resolution reports 0 dpi, which
-        /// Bitmap.SetResolution rejects; such a picture is taken as 96 dpi. Null when unreadable.
-        /// </summary>
-        private static List<PageImage> LoadPicture(byte[] contents)
-        {
-            try
-            {
-                using (var img = Image.FromStream(new MemoryStream(contents)))
-                {
-                    var bmp = new Bitmap(img.Width, img.Height, PixelFormat.Format32bppArgb);
-                    bmp.SetResolution(img.HorizontalResolution > 0 ? img.HorizontalResolution : 96f,
-                        img.VerticalResolution > 0 ? img.VerticalResolution : 96f);
-                    using (var g = Graphics.FromImage(bmp))
-                    {
-                        g.Clear(Color.White);
-                        g.DrawImage(img, new Rectangle(0, 0, img.Width, img.Height), 0, 0, img.Width, img.Height, GraphicsUnit.Pixel);
-                    }
-                    return new List<PageImage> { new PageImage { Image = bmp } };
-                }
-            }
-            catch
-            {
-                return null;
             }
         }
 

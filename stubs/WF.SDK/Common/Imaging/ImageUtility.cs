@@ -230,7 +230,9 @@ namespace WF.SDK.Common.Imaging
             using (var img = System.Drawing.Image.FromStream(ms))
             {
                 var bmp = new Bitmap(img.Width, img.Height, PixelFormat.Format32bppArgb);
-                bmp.SetResolution(img.HorizontalResolution, img.VerticalResolution);
+                // A picture that stores no resolution reports 0 dpi; take 96 dpi as for TIFF.
+                bmp.SetResolution(img.HorizontalResolution > 0 ? img.HorizontalResolution : 96f,
+                    img.VerticalResolution > 0 ? img.VerticalResolution : 96f);
                 using (var g = Graphics.FromImage(bmp))
                 {
                     g.Clear(Color.White);
