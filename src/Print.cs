@@ -296,8 +296,8 @@ namespace SELVILOR.Printer
 
                 // The {0} is filled with a zero-based page index, e.g. "scan" becomes
                 // "scanA1b2C3d4-Pg0.tif". The random part keeps pages from different sources
-                // apart.
-                string baseFileName = Path.GetFileNameWithoutExtension(srcfile) + StringHelper.GenerateRandomString(8, GenerationStyle.AlphaNumeric) + "-Pg{0}.tif";
+                // apart. Braces in the name are doubled so that they stay as they are.
+                string baseFileName = Path.GetFileNameWithoutExtension(srcfile).Replace("{", "{{").Replace("}", "}}") + StringHelper.GenerateRandomString(8, GenerationStyle.AlphaNumeric) + "-Pg{0}.tif";
                 List<PageImage> imgs = ImageUtility.LoadImage(srcfile);
 
                 for (int j = 0; j < imgs.Count; j++)

@@ -40,6 +40,7 @@ class CaseFS(Operations):
     def link(self, p, source): os.link(source, p)
     def rename(self, old, new): os.rename(old, new)
     def mkdir(self, p, mode): os.mkdir(p, mode)
+    def mknod(self, p, mode, dev): os.mknod(p, mode, dev)
     def rmdir(self, p): os.rmdir(p)
     def unlink(self, p): os.unlink(p)
     def chmod(self, p, mode): os.chmod(p, mode)

@@ -20,8 +20,10 @@ host_install() {
 }
 
 host_up() {
-    HOST_RUN="$(mktemp -d /tmp/printer-run.XXXXXX)"
-    mkdir -p "$HOST_RUN/back" "$HOST_RUN/tmp"
+    # Lower case throughout: the program lower-cases whole paths, and only the part inside the
+    # mount ignores case.
+    HOST_RUN="/tmp/printer-run.$(tr -dc a-z0-9 </dev/urandom | head -c 8)"
+    mkdir -p -m 700 "$HOST_RUN/back" "$HOST_RUN/tmp"
     /usr/bin/python3 "$HOST_ROOT/stubs/casefs.py" "$HOST_RUN/back" "$HOST_RUN/tmp"
     export TMPDIR="$HOST_RUN/tmp"
     if [ -z "$DISPLAY" ]; then
