@@ -7,7 +7,7 @@ namespace SELVILOR.Printer
         /// -1 means the total is not yet known; a page load sets it.
         /// </summary>
         public int TotalItems { get; set; } = -1;
-        public int TotalPages { get { return TotalItems / PageLen + 1;  } }
+        public int TotalPages { get { return (TotalItems - 1) / PageLen + 1;  } }
 
         public abstract string Fingerprint { get; }
 

@@ -487,8 +487,8 @@ namespace SELVILOR.Printer
                     if (numFailed == Recipients.Count)
                     {
                         //all failed
-                        Show_MessageBox(new MessageBoxDesc("Fax Failed",
-                            "Failed to send fax. ", MessageBoxButtons.OK,
+                        Show_MessageBox(new MessageBoxDesc("Failed to send fax. ",
+                            "Fax Failed", MessageBoxButtons.OK,
                             MessageBoxIcon.Error));
                     }
                     else
@@ -502,8 +502,8 @@ namespace SELVILOR.Printer
                             message += "\n - " + tuple.Item1.Fax + (hasName ? $"  {tuple.Item1.Name}" : "");
                         }
 
-                        Show_MessageBox(new MessageBoxDesc("Fax Failed",
-                            message, MessageBoxButtons.OK,
+                        Show_MessageBox(new MessageBoxDesc(message,
+                            "Fax Failed", MessageBoxButtons.OK,
                             MessageBoxIcon.Error));
 
                         //keep only the numbers that failed in the list
@@ -529,8 +529,8 @@ namespace SELVILOR.Printer
             //close the form
             if (successful)
             {
-                Show_MessageBox(new MessageBoxDesc("Fax Sent",
-                    "Fax Sent Successfully", MessageBoxButtons.OK,
+                Show_MessageBox(new MessageBoxDesc("Fax Sent Successfully",
+                    "Fax Sent", MessageBoxButtons.OK,
                     MessageBoxIcon.Information));
                 Set_StatusBar("Status: Fax Sent");
                 Form_Close(DialogResult.OK);
@@ -578,8 +578,8 @@ namespace SELVILOR.Printer
                 //close the form
                 if (result.Success)
                 {
-                    Show_MessageBox(new MessageBoxDesc("Fax Sent",
-                        "Fax Sent Successfully", MessageBoxButtons.OK,
+                    Show_MessageBox(new MessageBoxDesc("Fax Sent Successfully",
+                        "Fax Sent", MessageBoxButtons.OK,
                         MessageBoxIcon.Information));
                     Set_StatusBar("Status: Fax Sent");
                     Form_Close(DialogResult.OK);
@@ -587,8 +587,8 @@ namespace SELVILOR.Printer
                 else
                 {
                     //error
-                    Show_MessageBox(new MessageBoxDesc("Fax Failed",
-                        "Fax Sent Failed: " + result.ErrorString, MessageBoxButtons.OK,
+                    Show_MessageBox(new MessageBoxDesc("Fax Sent Failed: " + result.ErrorString,
+                        "Fax Failed", MessageBoxButtons.OK,
                         MessageBoxIcon.Error));
                     Set_StatusBar("Status: Fax Failed");
                 }
@@ -1083,8 +1083,8 @@ namespace SELVILOR.Printer
             {
                 //auth test failed
                 AppState.AppAuth.ApiFailed = true;
-                AppState.FormInstance_Show_MessageBox(FormName.Main, new MessageBoxDesc("API Error",
-                    "There was a problem communicating with the Fax API.  Please check your network connection, and the API endpoint advanced settings.", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly));
+                AppState.FormInstance_Show_MessageBox(FormName.Main, new MessageBoxDesc("There was a problem communicating with the Fax API.  Please check your network connection, and the API endpoint advanced settings.",
+                    "API Error", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly));
                 AppState.FormInstance_Set_StatusBar(FormName.Main, "Status: API call failed.");
             }
             else

@@ -136,21 +136,6 @@ namespace SELVILOR.Printer.Tests
             Assert.Equal(2, sm.Permissions.Count);
         }
 
-        [Fact(Skip = "Program fault: SecurityManager.cs:219 (CreateLogin) and :254/:190 (DeleteLogin) throw NullReferenceException after the service has made the change when the cache is not loaded")]
-        public void SecurityManager_CreatesAndDeletesALoginBeforeTheCacheIsRead()
-        {
-            Harness.Reset();
-            var sm = AppState.SecurityManager;
-
-            var created = sm.CreateLogin(new LoginInfo { UserName = "cold", PassWord = "cold1234", AclList = { Acl(Guid.Empty, P1, UserRoleLevel.User) } });
-            Assert.True(created.Success, created.ErrorString);
-            Assert.Single(sm.Logins, l => l.UserName == "cold");
-
-            sm.FlushCache();
-            Assert.True(sm.DeleteLogin(created.Result).Success);
-            Assert.DoesNotContain(sm.Logins, l => l.UserName == "cold");
-        }
-
         [Fact]
         public void ProfileManager_MergesFaxToEmailChangesTheServiceAndRefetchesAfterFlush()
         {

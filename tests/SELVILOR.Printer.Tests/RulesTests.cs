@@ -301,7 +301,7 @@ namespace SELVILOR.Printer.Tests
             Assert.False(none.Processed);
         }
 
-        [Fact(Skip = "Program fault: Print.cs:300/306 uses the source file name as a format string; a name with braces throws FormatException")]
+        [Fact]
         public void ProcessDocFile_AcceptsADocumentNameWithBraces()
         {
             var dir = NewFolder();
@@ -362,7 +362,7 @@ namespace SELVILOR.Printer.Tests
         /// PipeServer's own pipes need WindowsIdentity, which Mono lacks, so the test listens on
         /// the server's pipe name itself and hands the connection to the server's handler.
         /// </summary>
-        [Fact(Skip = "Host stand-in: the pipe's Unix socket goes in TMPDIR, the casefs mount, which has no mknod (EROFS) and Mono aborts the test host; passes once stubs/casefs.py gets mknod")]
+        [Fact]
         public void PipeClient_MessageReachesTheServersQueueAndRaisesTheEvent()
         {
             var server = new PipeServer(null, Encoding.Unicode); // as Program.Start creates it
