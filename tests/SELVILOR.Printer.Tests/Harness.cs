@@ -28,6 +28,11 @@ namespace SELVILOR.Printer.Tests
         {
             Api = new FaxApiServer(0, SeedData, Path.Combine(Path.GetTempPath(), "outbox-" + Guid.NewGuid().ToString("N")));
             Api.Start();
+            // Mono's settings provider saves every setting not assigned in this process as empty,
+            // and a setting first read after that Save reads the empty value (UpdateExecutable
+            // would lose its default "Updater.exe"), so every setting is read before the Save.
+            foreach (System.Configuration.SettingsProperty property in Settings.Default.Properties)
+                _ = Settings.Default[property.Name];
             Settings.Default.APIEndpoint = Api.Endpoint;
             Settings.Default.HideUpdate = false;
             Settings.Default.Save();
