@@ -126,11 +126,7 @@ namespace SELVILOR.Printer.Tests
             Assert.True(Ui.Get(() => Control<Button>(main, "cmdDeleteDoc").Enabled));
         }
 
-        // Skipped: stubs/host.sh makes the run folder with mktemp (/tmp/printer-run.XXXXXX, mixed
-        // case) outside the case-insensitive mount, so the lower-cased page paths that Doc.Load
-        // reads do not exist unless that random name happens to be lower-case. Passes with a
-        // lower-case run folder.
-        [Fact(Skip = "stubs/host.sh: the run folder above the case-insensitive mount has a mixed-case random name, so lower-cased print paths are not found")]
+        [Fact]
         public void PrintedDocument_IsLoadedAndOtherUsersDocumentIgnored()
         {
             string oldType = Settings.Default.VPDMessageType;
