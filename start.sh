@@ -8,7 +8,8 @@ cd "$(dirname "$0")"
 source stubs/host.sh
 host_install
 dotnet build SELVILOR.Printer.slnx --disable-build-servers -v q -nologo
-trap 'kill $API 2>/dev/null; host_down' EXIT
+trap 'kill $APP $API 2>/dev/null; wait; host_down' EXIT
+trap 'exit 143' INT TERM
 host_up
 PORT="${FAXAPI_PORT:-8765}"
 mono stubs/FaxApi/bin/Debug/net48/FaxApi.exe "$PORT" stubs/FaxApi/data.json "$HOST_RUN/outbox" &
@@ -29,4 +30,6 @@ cat > "$CONFIG/user.config" <<XML
 </configuration>
 XML
 echo "Fax API stand-in on 127.0.0.1:$PORT, outbox $HOST_RUN/outbox, browser log $BROWSER_LOG"
-mono src/bin/Debug/net48/SELVILOR.Printer.exe
+mono src/bin/Debug/net48/SELVILOR.Printer.exe &
+APP=$!
+wait $APP

@@ -8,6 +8,7 @@ source stubs/host.sh
 host_install
 dotnet build SELVILOR.Printer.slnx --disable-build-servers -v q -nologo
 trap host_down EXIT
+trap 'exit 143' INT TERM
 host_up
 export XDG_DATA_HOME="$HOST_RUN/data" UPDATER_LOG="$HOST_RUN/updater.log"
 dotnet test tests/SELVILOR.Printer.Tests --no-build --disable-build-servers -nologo "$@"
