@@ -8,7 +8,7 @@ cd "$(dirname "$0")"
 source stubs/host.sh
 host_install
 dotnet build SELVILOR.Printer.slnx --disable-build-servers -v q -nologo
-trap 'kill $APP $API 2>/dev/null; wait; host_down' EXIT
+trap 'set +e; kill $APP $API 2>/dev/null; wait $APP $API 2>/dev/null; host_down' EXIT
 trap 'exit 143' INT TERM
 host_up
 PORT="${FAXAPI_PORT:-8765}"

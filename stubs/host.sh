@@ -1,5 +1,6 @@
 # Sourced by start.sh and test.sh: sets up the Windows-host stand-ins on a Linux machine.
-#   host_install  installs the Debian packages a new machine lacks (Mono, Xvfb, FUSE, gcc)
+#   host_install  installs the Debian packages a new machine lacks (Mono, Xvfb, FUSE, gcc, and
+#                 Ghostscript and LibreOffice for the fax API stand-in's conversions)
 #   host_up       mounts the case-insensitive temporary folder (stubs/casefs.py) and points TMPDIR
 #                 into it, starts Xvfb where no DISPLAY is set, and puts the browser stand-in
 #                 (stubs/bin/xdg-open) first on PATH
@@ -13,6 +14,11 @@ host_install() {
     /usr/bin/python3 -c 'import fuse' 2>/dev/null || need="$need python3-fusepy"
     command -v fusermount3 >/dev/null || command -v fusermount >/dev/null || need="$need fuse3"
     command -v gcc >/dev/null || need="$need gcc"
+    command -v gs >/dev/null || need="$need ghostscript"
+    local lo
+    for lo in writer calc impress draw; do
+        dpkg -s "libreoffice-$lo-nogui" >/dev/null 2>&1 || dpkg -s "libreoffice-$lo" >/dev/null 2>&1 || need="$need libreoffice-$lo-nogui"
+    done
     if [ -n "$need" ]; then
         apt-get update -qq
         DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $need >/dev/null

@@ -1,9 +1,11 @@
 // Stand-in for the fax web API service: turns an uploaded file into fax pages for
-// ConvertToFaxDocument. Images (every page of a TIFF) and plain text are converted for real, with
-// WF.SDK's ImageUtility and System.Drawing; other documents would need a document renderer, which
-// the stand-in does not have.
+// ConvertToFaxDocument. Images (every page of a TIFF) and plain text are converted with WF.SDK's
+// ImageUtility and System.Drawing; PDF, PostScript and EPS with Ghostscript (gs), which renders
+// one fax TIFF a page; Office, RTF and HTML files with LibreOffice (soffice, headless) to PDF and
+// then with Ghostscript. Other types are refused.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
@@ -19,6 +21,9 @@ namespace FaxApi
     public static class DocumentConverter
     {
         private static readonly string[] ImageTypes = { ".png", ".jpg", ".jpeg", ".gif", ".bmp", ".tif", ".tiff" };
+        private static readonly string[] PdfTypes = { ".pdf", ".ps", ".eps" };
+        private static readonly string[] OfficeTypes = { ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx", ".pub", ".rtf", ".html" };
+        private const int ToolSeconds = 120;
 
         // Text pages: 11 in long, fax width (1728 px) at 204 dpi, 10 pt monospace, half-inch margins.
         private const float Dpi = ImageUtility.FaxXDpi;
@@ -70,10 +75,32 @@ namespace FaxApi
                 {
                     pages = TextPages(Decode(file.FileContents));
                 }
+                else if (PdfTypes.Contains(ext) || OfficeTypes.Contains(ext))
+                {
+                    string source = Path.Combine(dir, "source" + ext);
+                    File.WriteAllBytes(source, file.FileContents);
+                    if (OfficeTypes.Contains(ext))
+                    {
+                        string home = Path.Combine(dir, "home");
+                        Directory.CreateDirectory(home);
+                        // HTML opens in Writer, not Writer/Web, whose PDF loses the first heading to a blank page.
+                        string filter = ext == ".html" ? "--infilter=\"HTML (StarWriter)\" " : "";
+                        RunTool("soffice", "--headless " + filter + "--convert-to pdf --outdir \"" + dir + "\" \"" + source + "\"", home, name);
+                        source = Path.Combine(dir, "source.pdf");
+                        if (!File.Exists(source))
+                            throw new ApiError("Cannot convert '" + name + "': LibreOffice made no PDF of it.");
+                    }
+                    RunTool("gs", "-q -dNOPAUSE -dBATCH -dSAFER -sDEVICE=tiffg4 -r204x196 -sOutputFile=\"" + Path.Combine(dir, "gs-%04d.tif") + "\" \"" + source + "\"", null, name);
+                    string[] rendered = Directory.GetFiles(dir, "gs-*.tif");
+                    if (rendered.Length == 0)
+                        throw new ApiError("Cannot convert '" + name + "': Ghostscript made no pages of it.");
+                    Array.Sort(rendered, StringComparer.Ordinal);
+                    pages = ImageUtility.LoadImage(rendered);
+                }
                 else
                 {
-                    throw new ApiError("Cannot convert '" + name + "': the stand-in fax service converts images (png, jpg, gif, bmp, tif) and plain text (.txt) only; "
-                        + (ext.Length == 0 ? "a file without extension" : ext + " files") + " would need a document renderer.");
+                    throw new ApiError("Cannot convert '" + name + "': the stand-in fax service converts images (png, jpg, gif, bmp, tif), plain text (.txt), PDF, PostScript, Office, RTF and HTML files only, not "
+                        + (ext.Length == 0 ? "a file without extension" : ext + " files") + ".");
                 }
 
                 var info = new FaxFileInfo { FileFormat = format, PageCount = pages.Count };
@@ -112,6 +139,49 @@ namespace FaxApi
                         page.Image?.Dispose();
                 try { Directory.Delete(dir, true); } catch { }
             }
+        }
+
+        /// <summary>
+        /// Runs a converter program (HOME set to home where given) and waits at most ToolSeconds;
+        /// a failure becomes an ApiError with the first line of what the program wrote to each stream.
+        /// </summary>
+        private static void RunTool(string program, string arguments, string home, string name)
+        {
+            var start = new ProcessStartInfo(program, arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            if (home != null)
+                start.EnvironmentVariables["HOME"] = home;
+            Process process;
+            try
+            {
+                process = Process.Start(start);
+            }
+            catch (Exception ex)
+            {
+                throw new ApiError("Cannot convert '" + name + "': " + program + " did not start: " + ex.Message);
+            }
+            using (process)
+            {
+                var output = process.StandardOutput.ReadToEndAsync();
+                var error = process.StandardError.ReadToEndAsync();
+                if (!process.WaitForExit(ToolSeconds * 1000))
+                {
+                    try { process.Kill(); } catch { }
+                    throw new ApiError("Cannot convert '" + name + "': " + program + " took longer than " + ToolSeconds + " s.");
+                }
+                process.WaitForExit();
+                if (process.ExitCode != 0)
+                    throw new ApiError("Cannot convert '" + name + "': " + program + " failed: " + (FirstLine(output.Result) + " " + FirstLine(error.Result)).Trim());
+            }
+        }
+
+        private static string FirstLine(string text)
+        {
+            return text.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.Length > 0) ?? "";
         }
 
         /// <summary>UTF-8 (a byte-order mark is honoured); bytes that are not UTF-8 are read as Latin-1.</summary>
