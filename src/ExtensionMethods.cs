@@ -253,7 +253,7 @@ namespace SELVILOR.Printer
         /// </summary>
         public static string FullName(this LoginInfo obj, bool firstThenLast = true)
         {
-            var name = obj.Contact.ToFullName().Trim();
+            var name = (firstThenLast ? obj.Contact.ToFullName() : obj.Contact.FullName(false, false) ?? "").Trim();
             if (string.IsNullOrEmpty(name))
                 name = "(No Name) " + obj.UserName;
 

@@ -59,7 +59,7 @@ namespace SELVILOR.Printer
 
         Encoding encoding = Encoding.UTF7;
 
-        public PipeServer() : this(null, Encoding.UTF7, false)
+        public PipeServer() : this(null, Encoding.Unicode, false)
         {
         }
 
@@ -69,7 +69,8 @@ namespace SELVILOR.Printer
 
             OnMessageReceived += callback;
 
-            ServerStart(serverCount);
+            if (autoStart)
+                ServerStart(serverCount);
         }
 
         public void ServerStart(int serverCount = 3)
@@ -156,6 +157,12 @@ namespace SELVILOR.Printer
             }
             catch (Exception)
             {
+                NamedPipeServerStream strm = (NamedPipeServerStream)iar.AsyncState;
+                lock (syncSrv)
+                {
+                    servers.Remove(strm);
+                }
+                DestroyServerStream(strm);
             }
             finally
             {
@@ -171,7 +178,10 @@ namespace SELVILOR.Printer
                 {
                     if (msg != null)
                     {
-                        this.MessagesReceivedCount++;
+                        lock (syncMsg)
+                        {
+                            this.MessagesReceivedCount++;
+                        }
                         EnqueueMessage(msg);
                         RaiseEvent_Priv(msg.Id);
                     }
@@ -248,10 +258,17 @@ namespace SELVILOR.Printer
             {
                 Guid id = (Guid)msgId;
 
-                if (OnMessageReceived != null)
+                MessageReceivedHandler handler = OnMessageReceived;
+                if (handler != null)
                 {
                     var args = new MessageReceivedArgs(id);
-                    OnMessageReceived(args);
+                    try
+                    {
+                        handler(args);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
         }
@@ -284,16 +301,19 @@ namespace SELVILOR.Printer
             // Trying to destroy all servers.
             try
             {
-                servers.ToList().ForEach(i => {
-                    try
-                    {
-                        servers.Remove(i);
-                        DestroyServerStream(i);
-                    }
-                    catch
-                    {
-                    }
-                });
+                lock (syncSrv)
+                {
+                    servers.ToList().ForEach(i => {
+                        try
+                        {
+                            servers.Remove(i);
+                            DestroyServerStream(i);
+                        }
+                        catch
+                        {
+                        }
+                    });
+                }
             }
             catch
             {

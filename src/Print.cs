@@ -206,8 +206,8 @@ namespace SELVILOR.Printer
             bool isSource = false;
             if (this._allFiles == null) this._allFiles = new List<string>();
             if (this._srcfiles == null) this._srcfiles = new Dictionary<FileFormat, List<string>>();
-            // Files count as sources only for the first section of a format. A later section of
-            // the same format goes into _allFiles only.
+            // Files count as sources only for the first section of a format that lists files. A
+            // later section of the same format goes into _allFiles only.
             if (format != null && !this._srcfiles.ContainsKey(format.Value))
             {
                 this._srcfiles.Add(format.Value, new List<string>());
@@ -221,7 +221,7 @@ namespace SELVILOR.Printer
                 cnt = int.Parse(ini.IniReadValue(section, "Count", "0"));
             }
             catch { }
-            if (cnt == 0) return; //nothing to load
+            if (cnt == 0) { if (isSource) this._srcfiles.Remove(format.Value); return; } //nothing to load
 
             for (int i = 0; i < cnt; i++)
             {
@@ -233,6 +233,8 @@ namespace SELVILOR.Printer
                 if (isSource) this._srcfiles[format.Value].Add(file);
                 this._allFiles.Add(file);
             }//end-for
+            // An empty source list is dropped, so ProcessDocFile falls back to the next format.
+            if (isSource && this._srcfiles[format.Value].Count == 0) this._srcfiles.Remove(format.Value);
         }//end-method LoadFileSection
 
         /// <summary>

@@ -28,8 +28,8 @@ namespace SELVILOR.Printer
                     {
                         _account = FaxInterface.GetAccountInfo(AppState.AppAuth.User, AppState.AppAuth.Pass).Result;
                     }//end-if (_account == null)
+                    return _account;
                 }//end-lock lock (syncAcct)
-                return _account;
             }//end-get
         }//end-property Account
 
@@ -43,7 +43,7 @@ namespace SELVILOR.Printer
                 {
                     if (_products == null)
                     {
-                        _products = new List<Product>();
+                        var products = new List<Product>();
                         var items = FaxInterface.GetProductList(AppState.AppAuth.User, AppState.AppAuth.Pass).Result;
                         foreach (var item in items)
                         {
@@ -53,16 +53,18 @@ namespace SELVILOR.Printer
                             {
                                 //Need to add F2E stuff to the list
                                 Product f2eProd = FaxInterface.GetF2EProductDetail(AppState.AppAuth.User, AppState.AppAuth.Pass, item.Id).Result;
-                                _products.Add(item.GetMergedProduct(f2eProd));
+                                products.Add(item.GetMergedProduct(f2eProd));
                             }
                             else
                             {
-                                _products.Add(item);
+                                products.Add(item);
                             }//end-if (item.ProductType == ProductType.FaxToEmail)
                         }//end-foreach (var item in items)
+                        // Cached only when complete, so a failed read fetches again next time.
+                        _products = products;
                     }//end-if (_products == null)
+                    return _products;
                 }//end-lock
-                return _products;
             }//end-get
         }//end-property Products
 
@@ -125,8 +127,14 @@ namespace SELVILOR.Printer
         /// </summary>
         public void FlushCache()
         {
-            _account = null;
-            _products = null;
+            lock (syncAcct)
+            {
+                _account = null;
+            }
+            lock (syncProd)
+            {
+                _products = null;
+            }
         }//end-method FlushCache
     }//end-class ProfileManager
 }//end-namespace WF.Printer

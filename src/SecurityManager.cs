@@ -26,8 +26,8 @@ namespace SELVILOR.Printer
                         // Loaded once under the lock. Logins stays cached until FlushCache.
                         _loginInfos = WF.SDK.Mgt.SecurityInterface.GetLogins(AppState.AppAuth.User, AppState.AppAuth.Pass).Result;
                     }//end-if (_loginInfos == null)
+                    return _loginInfos;
                 }//end-lock (syncLogins)
-                return _loginInfos;
             }//end-get
         }//end-property Logins
 
@@ -82,10 +82,10 @@ namespace SELVILOR.Printer
             var res = SecurityInterface.CreateLogin(AppState.AppAuth.User, AppState.AppAuth.Pass, login);
             if (res.Success)
             {
-                // This writes the cache fields directly, so Logins and Permissions must already
-                // have been read.
-                _loginInfos.Add(res.Result);
-                _permissions.AddRange(CreatePermissions(res.Result));
+                // Only caches already read are updated. One not read yet is fetched with the new
+                // login on its first read.
+                _loginInfos?.Add(res.Result);
+                _permissions?.AddRange(CreatePermissions(res.Result));
             }//end-if (res.Success)
             return res;
         }//end-method CreateLogin
@@ -192,8 +192,11 @@ namespace SELVILOR.Printer
 
         public void FlushCache()
         {
-            _loginInfos = null;
-            _permissions = null;
+            lock (syncLogins)
+            {
+                _loginInfos = null;
+                _permissions = null;
+            }
         }//end-method FlushCache
     }//end-class SecurityManager
 }//end-namespace WF.Printer

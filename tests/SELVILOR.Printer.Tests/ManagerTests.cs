@@ -118,6 +118,13 @@ namespace SELVILOR.Printer.Tests
             Assert.Empty(Access(id));
             Assert.Equal(4, sm.Permissions.Count);
 
+            // Created before the caches are read again: the first read brings the login once.
+            sm.FlushCache();
+            var after = sm.CreateLogin(new LoginInfo { UserName = "temp2", PassWord = "temp1234", AclList = { Acl(Guid.Empty, P2, UserRoleLevel.User) } });
+            Assert.True(after.Success, after.ErrorString);
+            Assert.Single(sm.Logins, l => l.Id == after.Result.Id);
+            Assert.Equal(new[] { "Billing Fax:User" }, Access(after.Result.Id));
+
             Assert.True(sm.SetMyPassword("changed99"));
             Assert.Equal("changed99", AppState.AppAuth.Pass);
             Assert.Equal("changed99", data.FindLogin("demo").PassWord);
@@ -160,6 +167,13 @@ namespace SELVILOR.Printer.Tests
             Assert.Equal("Renamed Co.", pm.Account.AccountName);
             Assert.NotSame(billing, pm.GetProduct(P2));
             Assert.Equal("Billing - Floor 2", pm.GetProduct(P2).FaxHeader);
+
+            // A product list that fails to load is not kept: the next read fetches it.
+            pm.FlushCache();
+            AppState.AppAuth.Pass = "wrong";
+            Assert.ThrowsAny<Exception>(() => pm.Products);
+            AppState.AppAuth.Pass = "demo1234";
+            Assert.Equal(3, pm.Products.Count);
 
             Harness.Reset("clerk", "clerk1234");
             Assert.Equal(new[] { "Main Office Fax" }, pm.Products.Select(p => p.Name));

@@ -296,6 +296,12 @@ namespace SELVILOR.Printer.Tests
             Assert.True(doc.Processed);
             Assert.Single(ImageUtility.LoadImage(Assert.Single(doc.Files)));
 
+            // A printed job whose TIFF section lists no files goes by its PNG files.
+            var printed = new Doc();
+            Assert.True(printed.Load(Ini(dir, Section("TIFF") + Section("PNG", Png(Path.Combine(dir, "Printed.png"), 80))), DocumentSource.TwoPilots));
+            Doc.ProcessDocFile(printed, dir);
+            Assert.Single(printed.Files);
+
             var none = new Doc();
             Assert.Throws<KeyNotFoundException>(() => Doc.ProcessDocFile(none, dir));
             Assert.False(none.Processed);
