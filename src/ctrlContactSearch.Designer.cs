@@ -123,6 +123,7 @@ namespace SELVILOR.Printer
             catch (Exception ex)
             {
                 string msg = ex.Message;
+                Set_StatusBar("Search failed: " + msg);
             }
             finally
             {

@@ -17,6 +17,11 @@ namespace SELVILOR.Printer
             {
                 components.Dispose();
             }
+            // The thumbnail loaded from the page file is released with the tile.
+            if (disposing && pbPreview.Image != null)
+            {
+                pbPreview.Image.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -34,7 +34,7 @@ namespace SELVILOR.Printer
             }
         }
 
-        public string SelectedFile { get { return _selected.ImagePath; } }
+        public string SelectedFile { get { return _selected?.ImagePath; } }
 
         private void FocusOnMe()
         {
@@ -80,7 +80,7 @@ namespace SELVILOR.Printer
                     if (_selected != null) _selected.Selected_Highlight = false;
                     _selected = myPic;
                     _selected.Selected_Highlight = true;
-                    SelectedFileChanged(this, new EventArgs());
+                    SelectedFileChanged?.Invoke(this, new EventArgs());
                 }
             }
         }
@@ -96,14 +96,14 @@ namespace SELVILOR.Printer
                 // SelectedFileDoubleClicked, not SelectedFileChanged.
                 if (myPic == _selected)
                 {
-                    SelectedFileDoubleClicked(this, new EventArgs());
+                    SelectedFileDoubleClicked?.Invoke(this, new EventArgs());
                 }
                 else
                 {
                     if (_selected != null) _selected.Selected_Highlight = false;
                     _selected = myPic;
                     _selected.Selected_Highlight = true;
-                    SelectedFileDoubleClicked(this, new EventArgs());
+                    SelectedFileDoubleClicked?.Invoke(this, new EventArgs());
                 }
             }
         }

@@ -115,11 +115,12 @@ namespace SELVILOR.Printer
                 // With no cover pages for the product, the cover page tab is hidden.
                 if (CoverPages.Count > 0)
                 {
-                    tabCoverPage.Show();
+                    if (!tabControl1.TabPages.Contains(tabCoverPage))
+                        tabControl1.TabPages.Add(tabCoverPage);
                 }
                 else
                 {
-                    tabCoverPage.Hide();
+                    tabControl1.TabPages.Remove(tabCoverPage);
                 }
             }
             finally
@@ -517,9 +518,12 @@ namespace SELVILOR.Printer
                     successful = true;
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                Set_StatusBar("Status: Send Fax Failed");
+                Show_MessageBox(new MessageBoxDesc("Failed to send fax. " + ex.GetBaseException().Message,
+                    "Fax Failed", MessageBoxButtons.OK,
+                    MessageBoxIcon.Error));
             }
             finally
             {
@@ -563,16 +567,16 @@ namespace SELVILOR.Printer
                     Recipients.ToNameList(), txtJobName.Text, txtHeader.Text, txtReference.Text,
                     confirmationEmail);
             }
-            catch
+            catch (Exception ex)
             {
-
+                result = new ApiResult<string>(false, ex.Message, "");
             }
             finally
             {
                 Set_Cursor(Cursors.Default);
             }
 
-            // result stays null when the send threw. No message is shown and the form stays open.
+            // A send that threw is reported as a failed one, and the form stays open.
             if (result != null)
             {
                 //close the form
@@ -664,6 +668,7 @@ namespace SELVILOR.Printer
             }
             catch (Exception ex)
             {
+                AppState.FormInstance_Set_Cursor(FormName.Fax, Cursors.Default);
                 AppState.Debug_WriteLine("Exception in cmdContacts_Click(): " + ex.Message);
             }
             finally
@@ -780,9 +785,9 @@ namespace SELVILOR.Printer
                 // reloaded on every product change.
                 UpdateAllCoverPages();
             }
-            catch
+            catch (Exception ex)
             {
-
+                Set_StatusBar("Status: Cover pages could not be loaded. " + ex.Message);
             }
         }
 
@@ -853,7 +858,7 @@ namespace SELVILOR.Printer
                     AppState.AppAuth.Pass,
                     MainControl.FaxConsole.ToString(),
                     60,
-                    AppState.AppAuth.CurrentProduct.Id);
+                    AppState.AppAuth.CurrentProduct?.Id);
 
                 System.Diagnostics.Process.Start(
                     AppState.PrinterInfo.HomeUrl +
@@ -924,7 +929,7 @@ namespace SELVILOR.Printer
             txtReceiptTo.Text = emailAddress;
             // The sender is reset to the user's full name on every InitView, including after a
             // login switch.
-            txtSender.Text = AppState.AppAuth.CurrentUser.FullName(true);
+            txtSender.Text = AppState.AppAuth.CurrentUser?.FullName(true);
 
             if (Recipients.Count == 0 || !AppState.AppAuth.IsAuthenticated)
                 cmdSendFax.Enabled = false;
@@ -936,7 +941,7 @@ namespace SELVILOR.Printer
 
         private void InitView_Product()
         {
-            txtHeader.Text = AppState.AppAuth.CurrentProduct.FaxHeader;
+            txtHeader.Text = AppState.AppAuth.CurrentProduct?.FaxHeader;
 
             // This applies the combo's product even when filling the combo raised no change event.
             // UpdateCurrentProduct returns early if that product is already current.

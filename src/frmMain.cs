@@ -306,7 +306,8 @@ namespace SELVILOR.Printer
             // authentication state. This runs after each change to the list.
             this.cmdAddDoc.Enabled = false;
             this.cmdStartFax.Enabled = false;
-            this.cmdSettings.Enabled = true;
+            // Settings stays disabled while the startup still runs under the wait cursor.
+            this.cmdSettings.Enabled = this.Cursor != Cursors.WaitCursor;
 
             // Refresh
             if (arg.AsBool(true) == true)

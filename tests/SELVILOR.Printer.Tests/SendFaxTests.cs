@@ -93,6 +93,12 @@ namespace SELVILOR.Printer.Tests
             Assert.True(Ui.Get(() => fax.Visible));
             Assert.Equal(2, fax.Recipients.Count);
             Assert.Empty(Directory.GetDirectories(Harness.Api.OutboxDir));
+
+            // Not signed in, the window still opens, with nothing to send as.
+            Harness.Reset(null);
+            var signedOut = OpenFax();
+            Assert.Equal("(Not Logged In)", Ui.Get(() => Harness.Field<Label>(signedOut, "lblCurrentUser").Text));
+            Assert.False(Ui.Get(() => Harness.Field<Button>(signedOut, "cmdSendFax").Enabled));
         }
 
         [Fact]
@@ -137,6 +143,13 @@ namespace SELVILOR.Printer.Tests
                 Assert.Contains("Fax:       " + shownFax + "\r\n", merged);
                 Assert.Contains("Subject:   Lease\r\n", merged);
             }
+
+            // A cover that can't be merged (the account can't be read) is reported as a failure.
+            AppState.ProfileManager.FlushCache();
+            AppState.AppAuth.Pass = "wrong";
+            Ui.Run(() => Harness.Field<Button>(fax, "cmdSendFax").PerformClick());
+            Assert.StartsWith("Fax Failed|Failed to send fax. ", Ui.TakeMessageBox(10000));
+            Assert.True(Harness.WaitFor(() => Ui.Get(() => Status(fax)) == "Status: Send Fax Failed"), Ui.Get(() => Status(fax)));
         }
 
         [Fact]
@@ -175,6 +188,14 @@ namespace SELVILOR.Printer.Tests
             Assert.Equal(new[] { secondPage[0], secondPage[3] }.Select(c => c.FirstName + " " + c.LastName), fax.Recipients.Select(r => r.Name));
             Assert.Equal(2, Ui.Get(() => Harness.Field<ObjectListView>(fax, "olv").GetItemCount()));
             Assert.True(Ui.Get(() => Harness.Field<Button>(fax, "cmdSendFax").Enabled));
+
+            // A search that the service fails says so in the status bar.
+            Ui.Post(() => Harness.Field<Button>(fax, "cmdContacts").PerformClick());
+            var again = Ui.WaitOpen<frmContactSearch>();
+            AppState.AppAuth.Pass = "wrong";
+            Ui.Run(() => Harness.Field<ctrlContactSearch>(again, "ctrlContactSearch").InitiateSearch(true));
+            var status = Harness.Field<ToolStripStatusLabel>(again, "sbStatus");
+            Assert.True(Harness.WaitFor(() => Ui.Get(() => status.Text).StartsWith("Search failed: "), 5000), Ui.Get(() => status.Text));
         }
 
         [Fact]
@@ -236,6 +257,17 @@ namespace SELVILOR.Printer.Tests
             Ui.Run(() => Harness.Field<Button>(viewer, "cmdHide").PerformClick());
             Assert.False(Ui.Get(() => pnlImageView.Visible));
             Assert.True(Ui.Get(() => fax.Width) < 900);
+
+            // A panel that nobody listens to selects and double-clicks quietly; new files release
+            // the old thumbnails, and with none nothing is selected.
+            var panel = Ui.Get(() => new ctrlPreviewPanel { Files = doc.Files });
+            var first = Ui.Get(() => Harness.Field<Dictionary<ctrlPreview, string>>(panel, "_files").Keys.First());
+            Ui.Run(() => Harness.Call(first, "anything_DoubleClick", first, EventArgs.Empty));
+            Assert.Equal(doc.Files[0].ToLower(), Ui.Get(() => panel.SelectedFile));
+            var thumbnail = Ui.Get(() => Harness.Field<PictureBox>(first, "pbPreview").Image);
+            Ui.Run(() => panel.Files = new List<string>());
+            Assert.Null(Ui.Get(() => panel.SelectedFile));
+            Assert.Throws<ArgumentException>(() => thumbnail.Width);
         }
 
         #endregion
