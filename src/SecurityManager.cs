@@ -119,7 +119,7 @@ namespace SELVILOR.Printer
                 //Remove the old login item
                 _loginInfos.Remove(info);
                 //Now remove old permissions for login
-                RemovePermissions(info);
+                RemovePermissions(login);
             }//end-if (res.Success)
             return res;
         }//end-method DeleteLogin

@@ -124,6 +124,9 @@ namespace SELVILOR.Printer.Tests
             Assert.True(after.Success, after.ErrorString);
             Assert.Single(sm.Logins, l => l.Id == after.Result.Id);
             Assert.Equal(new[] { "Billing Fax:User" }, Access(after.Result.Id));
+            sm.FlushCache();
+            Assert.True(sm.DeleteLogin(after.Result).Result);
+            Assert.Empty(Access(after.Result.Id));
 
             Assert.True(sm.SetMyPassword("changed99"));
             Assert.Equal("changed99", AppState.AppAuth.Pass);
