@@ -8,7 +8,7 @@ using Xunit;
 namespace SELVILOR.Printer.Tests
 {
     /// <summary>
-    /// Job 15: the contact, security and profile managers change the stand-in's data, keep their
+    /// The contact, security and profile managers change the stand-in's data, keep their
     /// caches in step, and refuse what the rules forbid.
     /// </summary>
     public class ManagerTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace SELVILOR.Printer.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: permission rules (ExtensionMethods), the driver's INI and page
+    /// The rules the program rests on: permission rules (ExtensionMethods), the driver's INI and page
     /// files (Doc), and the pipe server's message queue.
     /// </summary>
     public class RulesTests
