@@ -149,9 +149,8 @@ namespace SELVILOR.Printer
                     return result.Result;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
             }
             return new FaxPrinterInfo()
             {

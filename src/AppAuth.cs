@@ -48,8 +48,7 @@ namespace SELVILOR.Printer
             {
                 try
                 {
-                    var prod = AllProducts.FirstOrDefault(i => i.Id == ProdId);
-                    return prod;
+                    return AllProducts.FirstOrDefault(i => i.Id == ProdId);
                 }
                 catch
                 {

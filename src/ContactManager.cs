@@ -84,7 +84,7 @@ namespace SELVILOR.Printer
 
         public bool SaveContact(Contact c)
         {
-            bool NEW_OBJECT = false;
+            bool isNew = false;
 
             // Reading Contacts here loads the cache if needed. An Id not found there counts as new
             // and needs CanCreateContact in addition to IsEditable.
@@ -95,7 +95,7 @@ namespace SELVILOR.Printer
                 {
                     return false;
                 }
-                NEW_OBJECT = true;
+                isNew = true;
             }
 
             if(!AppState.AppAuth.CurrentUser.IsEditable(c))
@@ -109,7 +109,7 @@ namespace SELVILOR.Printer
                 c,
                 null).Result;
 
-            if (ret && NEW_OBJECT)
+            if (ret && isNew)
             {
                 try
                 {

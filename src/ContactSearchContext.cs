@@ -44,9 +44,7 @@ namespace SELVILOR.Printer
                 return Pages[page];
             }
 
-            WF.SDK.Models.Page<WF.SDK.Models.Contact> pageResult = null;
-
-            pageResult = ApiHelper.SearchContactList_ForSend(productId, page, PageLen, searchString, filter);
+            WF.SDK.Models.Page<WF.SDK.Models.Contact> pageResult = ApiHelper.SearchContactList_ForSend(productId, page, PageLen, searchString, filter);
 
             Pages.Add(pageResult.PageNumber, pageResult.Items);
 

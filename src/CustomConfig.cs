@@ -36,8 +36,7 @@ namespace SELVILOR.Printer
                 try
                 {
                     var customFilemap = new ExeConfigurationFileMap() { ExeConfigFilename = possiblePath };
-                    var customConfig = ConfigurationManager.OpenMappedExeConfiguration(customFilemap, ConfigurationUserLevel.None);
-                    _customConfig = customConfig;
+                    _customConfig = ConfigurationManager.OpenMappedExeConfiguration(customFilemap, ConfigurationUserLevel.None);
                     return true;
                 }
                 catch { }
@@ -93,44 +92,44 @@ namespace SELVILOR.Printer
                 return;
             try
             {
-                var decompiledDebug = GetCustomConfigField("Debug");
-                var decompiledAllowSaveTiff = GetCustomConfigField("AllowSaveTiff");
-                var decompiledSendCompletionReport = GetCustomConfigField("SendCompletionReport");
-                var decompiledDeleteFiles = GetCustomConfigField("DeleteFiles");
-                var decompiledApiEndpoint = GetCustomConfigField("APIEndpoint");
-                var decompiledUser = GetCustomConfigField("Setting1");
-                var decompiledPass = GetCustomConfigField("Setting2");
-                var decompiledProdId = GetCustomConfigField("Setting3");
+                var rawDebug = GetCustomConfigField("Debug");
+                var rawAllowSaveTiff = GetCustomConfigField("AllowSaveTiff");
+                var rawSendCompletionReport = GetCustomConfigField("SendCompletionReport");
+                var rawDeleteFiles = GetCustomConfigField("DeleteFiles");
+                var rawApiEndpoint = GetCustomConfigField("APIEndpoint");
+                var rawUser = GetCustomConfigField("Setting1");
+                var rawPass = GetCustomConfigField("Setting2");
+                var rawProdId = GetCustomConfigField("Setting3");
                 bool b;
                 Guid id;
                 bool? debug = null;
-                if (bool.TryParse(decompiledDebug, out b))
+                if (bool.TryParse(rawDebug, out b))
                     debug = b;
                 bool? allowSaveTiff = null;
-                if (bool.TryParse(decompiledAllowSaveTiff, out b))
+                if (bool.TryParse(rawAllowSaveTiff, out b))
                     allowSaveTiff = b;
                 bool? sendCompletionReport = null;
-                if (bool.TryParse(decompiledSendCompletionReport, out b))
+                if (bool.TryParse(rawSendCompletionReport, out b))
                     sendCompletionReport = b;
                 bool? deleteFiles = null;
-                if (bool.TryParse(decompiledDeleteFiles, out b))
+                if (bool.TryParse(rawDeleteFiles, out b))
                     deleteFiles = b;
                 string user, pass, prod;
-                AppSettings.DecryptIfNeeded(decompiledUser, out user);
-                AppSettings.DecryptIfNeeded(decompiledPass, out pass);
-                AppSettings.DecryptIfNeeded(decompiledProdId, out prod);
+                AppSettings.DecryptIfNeeded(rawUser, out user);
+                AppSettings.DecryptIfNeeded(rawPass, out pass);
+                AppSettings.DecryptIfNeeded(rawProdId, out prod);
                 Guid? prodId = null;
                 if (Guid.TryParse(prod, out id))
                     prodId = id;
-                if (string.IsNullOrWhiteSpace(decompiledApiEndpoint))
-                    decompiledApiEndpoint = null;
+                if (string.IsNullOrWhiteSpace(rawApiEndpoint))
+                    rawApiEndpoint = null;
                 if (string.IsNullOrWhiteSpace(user))
                     user = null;
                 if (string.IsNullOrWhiteSpace(pass))
                     pass = null;
                 if(prodId == Guid.Empty)
                     prodId = null;
-                appSettings.SaveAllSettings(user, pass, prodId, sendCompletionReport, debug, allowSaveTiff, deleteFiles, null, decompiledApiEndpoint, null);
+                appSettings.SaveAllSettings(user, pass, prodId, sendCompletionReport, debug, allowSaveTiff, deleteFiles, null, rawApiEndpoint, null);
                 foreach(var possiblePath in possiblePaths)
                 {
                     if (File.Exists(possiblePath))

@@ -27,7 +27,7 @@ namespace SELVILOR.Printer
         private static void SendMessage_Impl(object message)
         {
             // The server must listen on exactly this pipe name.
-            using (var client = new NamedPipeClientStream("99073F34DF414861970DC35690876B7E"))
+            using (var client = new NamedPipeClientStream(PipeServer.PIPE_NAME))
             {
                 client.Connect();
                 using (var writer = new StreamWriter(client, System.Text.Encoding.Unicode))

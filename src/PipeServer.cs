@@ -86,7 +86,7 @@ namespace SELVILOR.Printer
 
         private NamedPipeServerStream CreateServer_Priv()
         {
-            int bufLen = (int)(0x1000); // Using 4096 bytes.
+            int bufLen = 0x1000; // Using 4096 bytes.
             PipeSecurity ps = new PipeSecurity();
             SecurityIdentifier si = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
 

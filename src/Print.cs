@@ -16,15 +16,15 @@ namespace SELVILOR.Printer
         public object argument { get; set; } = null;
 
         public object result { get; set; } = null;
-        //this is the method to call from the other thread/thread pool method type delegate once done:
-        public System.Action<GenericArg> actionMethod = null;
         //this is the method that is doing the processing:
+        public System.Action<GenericArg> actionMethod = null;
+        //this is the method to call from the other thread/thread pool method type delegate once done:
         public System.Action<GenericArg> callbackMethod = null;
 
         //constructor:
         public GenericArg(System.Action<GenericArg> actionMethod, object arg = null)
         {
-            //stash the callback method:
+            //stash the action method:
             this.actionMethod = actionMethod;
             //stash the argument:
             this.argument = arg;
@@ -33,7 +33,7 @@ namespace SELVILOR.Printer
         //constructor:
         public GenericArg(System.Action<GenericArg> actionMethod, object arg, object result)
         {
-            //stash the callback method:
+            //stash the action method:
             this.actionMethod = actionMethod;
             //stash the argument:
             this.argument = arg;
@@ -306,7 +306,7 @@ namespace SELVILOR.Printer
                 {
                     PageImage img = imgs[j];
                     string file = System.IO.Path.Combine(destPath, string.Format(baseFileName, j.ToString()));
-                    ImageUtility.SaveAsFaxTiff(imgs[j], file, FaxQuality.Fine, WF.SDK.Common.Imaging.PaperSize.Auto);
+                    ImageUtility.SaveAsFaxTiff(img, file, FaxQuality.Fine, WF.SDK.Common.Imaging.PaperSize.Auto);
                     // Files follows source order and then page order. CombineAndSaveAs relies on
                     // this order.
                     doc.Files.Add(file);

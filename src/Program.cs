@@ -11,12 +11,12 @@ namespace SELVILOR.Printer
     static class Program
     {
         /// <summary>
-        /// Only the first running copy creates and owns this named mutex, so result is true only
-        /// there. The result field below must have no initializer: static initializers run in order
+        /// Only the first running copy creates and owns this named mutex, so createdNew is true only
+        /// there. The createdNew field below must have no initializer: static initializers run in order
         /// and one would overwrite the value set here.
         /// </summary>
-        private static Mutex mutex = new Mutex(true, "{8F6F0AC4-B9A1-45fd-A8D1-72F0476BDE8A}", out result);
-        private static bool result;
+        private static Mutex mutex = new Mutex(true, "{8F6F0AC4-B9A1-45fd-A8D1-72F0476BDE8A}", out createdNew);
+        private static bool createdNew;
         private static string url = ConfigurationManager.AppSettings["APIEndpoint"];
         private static string encoding = ConfigurationManager.AppSettings["APIEncoding"];
         public static string Whitelabel
@@ -52,7 +52,7 @@ namespace SELVILOR.Printer
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             // A second copy quits here without opening a window or a pipe server.
-            if (result && mutex.WaitOne(TimeSpan.Zero, true))
+            if (createdNew && mutex.WaitOne(TimeSpan.Zero, true))
             {
                 Start();
             }

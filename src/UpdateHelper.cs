@@ -21,7 +21,7 @@ namespace SELVILOR.Printer
             try
             {
                 var psi = CreateProcessStartInfo();
-                var p = LanuchInstaller(psi);
+                var p = LaunchInstaller(psi);
                 if (Process.GetProcessById(p.Id) == null)
                     throw new Exception("Updater failed to start.");
                 return true;
@@ -46,11 +46,10 @@ namespace SELVILOR.Printer
             string p1 = "-s \"" + (AppState.PrinterInfo.Update_DownloadUrl ?? "").Replace("\"", "%22") + "\"";
             string p2 = "-t \"" + Assembly.GetEntryAssembly().Location + "\"";
             string p3 = "-r";
-            var args = string.Join(" ", new string[] { p1, p2, p3 });
-            return args;
+            return string.Join(" ", new string[] { p1, p2, p3 });
         }
 
-        private static Process LanuchInstaller(ProcessStartInfo startInfo)
+        private static Process LaunchInstaller(ProcessStartInfo startInfo)
         {
             startInfo.UseShellExecute = false;
             startInfo.CreateNoWindow = true;

@@ -40,10 +40,10 @@ namespace SELVILOR.Printer
             var arg = new GenericArg(Set_Cursor_Priv, cursor);
             Run_TaskOnSTAThread(arg);
         }
-        private void Set_Cursor_Priv(GenericArg cursor)
+        private void Set_Cursor_Priv(GenericArg arg)
         {
-            Cursor = (Cursor)cursor.argument;
-            try { cursor.Dispose(); }
+            Cursor = (Cursor)arg.argument;
+            try { arg.Dispose(); }
             catch { }
         }
 
@@ -80,16 +80,14 @@ namespace SELVILOR.Printer
                     try
                     {
                         var msg = (MessageBoxDesc)arg.argument;
-                        var res = MessageBox.Show(this, msg.text, msg.caption, msg.buttons, msg.icon, msg.defaultButton, msg.options);
-                        arg.result = res;
+                        arg.result = MessageBox.Show(this, msg.text, msg.caption, msg.buttons, msg.icon, msg.defaultButton, msg.options);
                     }
                     catch (Exception)
                     {
                         try
                         {
                             var msg = (MessageBoxDesc)arg.argument;
-                            var res = MessageBox.Show(msg.text, msg.caption, msg.buttons, msg.icon, msg.defaultButton, msg.options);
-                            arg.result = res;
+                            arg.result = MessageBox.Show(msg.text, msg.caption, msg.buttons, msg.icon, msg.defaultButton, msg.options);
                         }
                         catch { }
                     }
@@ -118,21 +116,21 @@ namespace SELVILOR.Printer
         /// <summary>
         /// Exceptions are logged and not rethrown, and in that case the arg is not disposed.
         /// </summary>
-        private void Run_ThreadedTask_Priv(object arg)
+        private void Run_ThreadedTask_Priv(object state)
         {
-            var a = (GenericArg)arg;
+            var arg = (GenericArg)state;
             try
             {
-                a.actionMethod.Invoke(a);
-                if (a.callbackMethod != null)
-                    a.callbackMethod.Invoke(a);
+                arg.actionMethod.Invoke(arg);
+                if (arg.callbackMethod != null)
+                    arg.callbackMethod.Invoke(arg);
 
-                try { a.Dispose(); }
+                try { arg.Dispose(); }
                 catch { }
             }
             catch (Exception ex)
             {
-                AppState.Debug_WriteLine(string.Format("Exception in Run_TaskOnSTAThread({0}) : {1}", a.actionMethod, ex.Message));
+                AppState.Debug_WriteLine(string.Format("Exception in Run_TaskOnSTAThread({0}) : {1}", arg.actionMethod, ex.Message));
             }
         }
 

@@ -32,14 +32,14 @@ namespace SELVILOR.Printer
         {
             // NonPublic is needed because the generated resource properties are internal. A
             // missing name gives the default of T, so a logo or name can be null.
-            var _prop = typeof(WhitelabelResources).GetProperty(propName, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static);
+            var prop = typeof(WhitelabelResources).GetProperty(propName, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static);
 
-            if (_prop == null)
+            if (prop == null)
             {
                 return default(T);
             }
 
-            return (T)_prop.GetValue(null, null);
+            return (T)prop.GetValue(null, null);
         }
 
         private static string GetName()

@@ -122,8 +122,7 @@ namespace SELVILOR.Printer
             }
             catch (Exception ex)
             {
-                string msg = ex.Message;
-                Set_StatusBar("Search failed: " + msg);
+                Set_StatusBar("Search failed: " + ex.Message);
             }
             finally
             {

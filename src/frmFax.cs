@@ -395,17 +395,17 @@ namespace SELVILOR.Printer
             List<FileDetail> files, string confirmationEmail = null,
             Dictionary<string, string> extraParams = null)
         {
-            var files2 = new List<FileDetail>();
+            var filesWithCover = new List<FileDetail>();
 
             // The merged cover comes first, then the document pages in their preview order.
-            files2.Add(PopulateCoverPage(page, recipient));
+            filesWithCover.Add(PopulateCoverPage(page, recipient));
 
-            files2.AddRange(files);
+            filesWithCover.AddRange(files);
 
             return SendFax(
                 new List<string> { recipient.Fax },
                 new List<string> { recipient.Name },
-                files2,
+                filesWithCover,
                 confirmationEmail,
                 extraParams
             );

@@ -131,8 +131,8 @@ namespace SELVILOR.Printer
             // authenticating and re-enables it through Invoke.
             cmdSettings.Enabled = false;
             this.Cursor = Cursors.WaitCursor;
-            GenericArg genericArg = new GenericArg(Startup_Threaded);
-            Run_ThreadedTask(genericArg); //The user interface is responsive, as the startup is now loading async within threads
+            GenericArg arg = new GenericArg(Startup_Threaded);
+            Run_ThreadedTask(arg); //The user interface is responsive, as the startup is now loading async within threads
 
             // Subscribe first, then drain anything the pipe server queued before this form
             // existed. Messages that arrive between the two steps raise the event, and that
@@ -386,8 +386,7 @@ namespace SELVILOR.Printer
                     // loop. base.WndProc still runs for every message.
                     try
                     {
-                        COPYDATASTRUCT cds = default(COPYDATASTRUCT);
-                        cds = (COPYDATASTRUCT)Marshal.PtrToStructure(m.LParam, typeof(COPYDATASTRUCT));
+                        COPYDATASTRUCT cds = (COPYDATASTRUCT)Marshal.PtrToStructure(m.LParam, typeof(COPYDATASTRUCT));
                         // lpData is read as a null-terminated UTF-16 string. The sender must send
                         // Unicode text, not ANSI.
                         string strMessage = Marshal.PtrToStringUni(cds.lpData);
