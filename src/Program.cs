@@ -11,9 +11,9 @@ namespace SELVILOR.Printer
     static class Program
     {
         /// <summary>
-        /// Only the first running copy creates and owns this named mutex, so createdNew is true only
-        /// there. The createdNew field below must have no initializer: static initializers run in order
-        /// and one would overwrite the value set here.
+        /// Only the first running copy creates and owns this named mutex, so createdNew is true
+        /// only there. The createdNew field below must have no initializer: static initializers
+        /// run in order and one would overwrite the value set here.
         /// </summary>
         private static Mutex mutex = new Mutex(true, "{8F6F0AC4-B9A1-45fd-A8D1-72F0476BDE8A}", out createdNew);
         private static bool createdNew;
